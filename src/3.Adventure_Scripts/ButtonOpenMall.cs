@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ButtonOpenMall : Singleton<ButtonOpenMall>
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

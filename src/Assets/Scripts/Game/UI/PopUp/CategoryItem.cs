@@ -1,0 +1,8 @@
+using UnityEngine;
+using TMPro;
+
+public class CategoryItem : MonoBehaviour
+{
+
+	public TextMeshProUGUI categoryText;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PopUpRate : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
