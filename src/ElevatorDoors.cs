@@ -23,7 +23,7 @@ public class ElevatorDoors : MonoBehaviour {
 		endRight = startRight - Vector3.left * distance;
 	}
 
-	public void Init (int pSteps, bool pClose, int pDelay = 0, System.Action pCallback = null)
+	public void Init (int pSteps, bool pClose = true, int pDelay = 0, System.Action pCallback = null)
 	{
 		_stepper = new Stepper(pSteps, false, Deactivate, Step, pDelay);
 		_callBack = pCallback;

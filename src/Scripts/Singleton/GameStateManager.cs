@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Lorreria.Extension;
 using UnityEngine.Analytics;
 using PlayFab.ClientModels;
 using PlayFab;

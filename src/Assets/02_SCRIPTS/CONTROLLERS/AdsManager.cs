@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GoogleMobileAds.Api;
-using UnityEngine.Advertisements;
 
 public class AdsManager : SingletonPermanent<AdsManager>
 {
@@ -162,7 +161,7 @@ public class AdsManager : SingletonPermanent<AdsManager>
         RequestRewardedVideo();
     }
 
-    public void ShowAd(System.Action pCallBackSuccess, System.Action pCallBackError)
+    public void ShowAd(System.Action pCallBackSuccess, System.Action pCallBackError = null)
     {
         _callBackSuccess = pCallBackSuccess;
         _callBackError = pCallBackError;

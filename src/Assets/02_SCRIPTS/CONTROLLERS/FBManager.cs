@@ -1,5 +1,4 @@
 using UnityEngine;
-using Facebook.Unity;
 
 public class FBManager : SingletonPermanent<FBManager>
 {   

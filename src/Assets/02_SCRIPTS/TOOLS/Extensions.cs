@@ -149,7 +149,7 @@ public static class ToolCollection
         return rOut;
     }
 
-    public static string ToReadableString(System.TimeSpan pSpan, bool pSeconds = true)
+    public static string ToReadableString(this System.TimeSpan pSpan, bool pSeconds = true)
     {
         string rOut = string.Empty;
 

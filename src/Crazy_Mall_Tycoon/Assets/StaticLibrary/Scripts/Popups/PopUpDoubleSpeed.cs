@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using Payment;
 using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;

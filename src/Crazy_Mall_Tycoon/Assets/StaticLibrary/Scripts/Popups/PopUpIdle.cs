@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Payment;
 using UnityEngine;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;

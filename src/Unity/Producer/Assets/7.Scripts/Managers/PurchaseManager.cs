@@ -257,7 +257,7 @@ public class PurchaseManager : SingletonPermanent<PurchaseManager>, IStoreListen
     }
 
 
-    public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
+    public void OnPurchaseFailed(UnityEngine.Purchasing.Product product, PurchaseFailureReason failureReason)
     {
   
         Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));
@@ -512,7 +512,7 @@ public class PurchaseManager : SingletonPermanent<PurchaseManager>, IStoreListen
     {
         if (IsInitialized())
         {
-            Product product = m_StoreController.products.WithID(productId);
+            UnityEngine.Purchasing.Product product = m_StoreController.products.WithID(productId);
 
             if (product != null && product.availableToPurchase)
             {

@@ -1,0 +1,4 @@
+public interface IMultiLevel
+{
+	void SetMultiLevel(int pLevel);
+}

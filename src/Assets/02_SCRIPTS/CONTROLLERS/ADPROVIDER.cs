@@ -1,0 +1,6 @@
+public enum ADPROVIDER
+{
+    NONE,
+    UNITYADS,
+    ADMOB
+}

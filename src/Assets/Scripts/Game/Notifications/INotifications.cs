@@ -1,0 +1,4 @@
+public interface INotifications
+{
+	void Init(string[] pParameters = null);
+}

@@ -1,0 +1,5 @@
+public class NotificationContainer
+{
+	public string name;
+	public string[] parameters;
+}

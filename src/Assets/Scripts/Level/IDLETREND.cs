@@ -1,0 +1,6 @@
+public enum IDLETREND
+{
+    SAME,
+    HIGHER,
+    LOWER
+}

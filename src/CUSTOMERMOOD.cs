@@ -1,0 +1,5 @@
+public enum CUSTOMERMOOD
+{
+	HAPPY,
+	ANGRY
+}

@@ -1,0 +1,22 @@
+// Helper for the service stand-ins (PlayFab, Play Games, Mobile Ads, IAP): delivers an answer on a later engine frame, like a network reply.
+using System;
+using UnityEngine;
+
+internal static class NextFrame
+{
+    public static void Run(Action pAnswer)
+    {
+        int called = Host.frameCount;
+        Action handler = null;
+        handler = () =>
+        {
+            if (Host.frameCount == called)
+            {
+                return;
+            }
+            Host.Frame -= handler;
+            pAnswer();
+        };
+        Host.Frame += handler;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Xunit;
+
+public class IntroTests
+{
+    [Fact]
+    public void StartShowsLogoLogsInAndOpensTheMall()
+    {
+        Play.Start(true, 3);
+        Assert.Equal("shown", Play.Show("IntroManager.logoCanvas"));
+        Assert.Matches(@"^""1.0 ID: [0-9A-F]{16}-0""$", Play.Show("IntroManager.buildText"));
+        Host.Run(4);
+        Assert.Equal("\"1/20\"", Play.Show("FloorManager.totalFloorText"));
+    }
+}
