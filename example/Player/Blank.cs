@@ -48,7 +48,12 @@ public static class Blank
         if (typeof(Component).IsAssignableFrom(pType))
         {
             GameObject _gameObject = Scenes.Make(pName, pParent);
-            return pType == typeof(RectTransform) ? _gameObject.GetComponent<RectTransform>() : _gameObject.AddComponent(pType);
+            if (pType == typeof(RectTransform))
+            {
+                _gameObject.AddComponent<UnityEngine.UI.Image>();
+                return _gameObject.GetComponent<RectTransform>();
+            }
+            return _gameObject.AddComponent(pType);
         }
         return Activator.CreateInstance(pType);
     }

@@ -138,7 +138,10 @@ public static class Scenes
         Add<ElevatorButtonHelper>("ElevatorButtonHelper");
         BuildGui();
         BuildNotifications();
-        Add<TutorialManager>("TutorialManager");
+        TutorialManager _tutorial = Add<TutorialManager>("TutorialManager");
+        _tutorial.tutorialPanel = Make("TutorialPanel", _tutorial.transform);
+        _tutorial.tutorialPanel.AddComponent<Button>().onClick.AddListener(_tutorial.NextStep);
+        _tutorial.tutorialText = Add<TextMeshProUGUI>("TutorialText", _tutorial.tutorialPanel.transform);
         BuildFloorManager();
         Done();
     }
