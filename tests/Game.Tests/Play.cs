@@ -31,6 +31,21 @@ static class Play
         return Program.Execute(pLine);
     }
 
+    // the first start's tutorial, tapped through as the player does: open the mall, three taps on each tutorial button
+    public static void FinishTutorial()
+    {
+        Do("click TutorialManager.tutorialPanel");
+        Do("click TutorialManager.tutorialPanel");
+        Do("click FloorManager.openMallButton");
+        Host.Run(8);
+        for (int i = 0; i < 3; i++)
+        {
+            Do("click FloorManager.tutorialCashierButton");
+            Do("click FloorManager.tutorialDeliveryButton");
+            Host.Run(8);
+        }
+    }
+
     // what `show` prints for that path, without the path
     public static string Show(string pPath)
     {
