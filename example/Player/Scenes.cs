@@ -110,7 +110,8 @@ public static class Scenes
     static void BuildIntro()
     {
         Add<GameManager>("GameManager");
-        Add<PlayFabManager>("PlayFabManager");
+        // the scene's "log events to PlayFab" switch
+        Add<PlayFabManager>("PlayFabManager").logEventToPlayFab = System.Environment.GetEnvironmentVariable("PLAYFAB_LOGEVENTS") == "1";
         Add<AdsManager>("AdsManager");
         Add<PurchaseManager>("PurchaseManager");
         Add<GooglePlayManager>("GooglePlayManager");
@@ -152,8 +153,12 @@ public static class Scenes
         ContentManager _contentManager = Prefab<ContentManager>("ContentManager");
         SpawnPool _pool = Prefab<SpawnPool>("Pool");
         _pool.poolName = "Assets";
-        _contentManager.bigSprites = new List<ContentManager.SpriteContainer> { new ContentManager.SpriteContainer() };
-        _contentManager.bigSprites[0].sprites = new List<Sprite>();
+        // one set of big product pictures per mega upgrade: basic, bronze, silver, gold, diamond
+        _contentManager.bigSprites = new List<ContentManager.SpriteContainer>();
+        for (int i = 0; i < 5; i++)
+        {
+            _contentManager.bigSprites.Add(new ContentManager.SpriteContainer { sprites = new List<Sprite>() });
+        }
         _contentManager.smallsprites = new List<Sprite>();
         _contentManager.productSegments = new List<ContentManager.ProductSegment>();
         _contentManager.customers = new List<ContentManager.BuyMoreCustomers>();
@@ -173,7 +178,10 @@ public static class Scenes
                 _product.id = ToolCollection.GetProductIDbyIndex(i, j);
                 _segment.myProducts.Add(_product);
                 _contentManager.smallsprites.Add(new Sprite());
-                _contentManager.bigSprites[0].sprites.Add(new Sprite());
+                foreach (ContentManager.SpriteContainer _sprites in _contentManager.bigSprites)
+                {
+                    _sprites.sprites.Add(new Sprite());
+                }
             }
             for (int j = 0; j < 2; j++)
             {
@@ -221,6 +229,8 @@ public static class Scenes
         _gui.arrowPreFab = ArrowPrefab();
         _gui.newFloorButton = Button<ButtonNewFloor>(Make("NewFloorButton", _parent)).gameObject;
         _gui.newFloorButtonMegaCoins = Button<ButtonNewFloorMegaCoins>(Make("NewFloorButtonMegaCoins", _parent)).gameObject;
+        _gui.newFloorButton.GetComponent<Button>().onClick.AddListener(_gui.BuyFloor);
+        _gui.newFloorButtonMegaCoins.GetComponent<Button>().onClick.AddListener(_gui.BuyFloorCoins);
         _gui.prestigeButton = Button<UIElementAnchor>(Make("PrestigeButton", _parent)).gameObject;
         _gui.elevatorButton = Button<ButtonElevator>(Make("ElevatorButton", _parent)).gameObject;
         _gui.idleTrendUp = Add<Image>("IdleTrendUp", _parent).GetComponent<RectTransform>();

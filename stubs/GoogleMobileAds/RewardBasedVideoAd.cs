@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads' rewarded video (GoogleMobileAds.Api; ad service not available here): LoadAd loads on a later frame, Show plays the ad on the next frame (opening, started, rewarded, closed).
+// Stand-in for Google Mobile Ads' rewarded video (GoogleMobileAds.Api; ad service not available here): LoadAd loads on a later frame, Show plays the ad on the next frame (opening, started, rewarded, closed) with the app in the background.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -77,10 +77,13 @@ namespace GoogleMobileAds.Api
             NextFrame.Run(() =>
             {
                 Console.WriteLine("Ad: rewarded video plays");
-                OnAdOpening?.Invoke(this, EventArgs.Empty);
-                OnAdStarted?.Invoke(this, EventArgs.Empty);
-                OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
-                OnAdClosed?.Invoke(this, EventArgs.Empty);
+                NextFrame.InBackground(() =>
+                {
+                    OnAdOpening?.Invoke(this, EventArgs.Empty);
+                    OnAdStarted?.Invoke(this, EventArgs.Empty);
+                    OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+                    OnAdClosed?.Invoke(this, EventArgs.Empty);
+                });
             });
         }
     }

@@ -19,4 +19,14 @@ internal static class NextFrame
         };
         Host.Frame += handler;
     }
+
+    // A full-screen service page (an ad, the store's payment dialog) sends the app to the background while it shows.
+    public static void InBackground(Action pWhileShown)
+    {
+        Host.SendApplicationFocus(false);
+        Host.SendApplicationPause(true);
+        pWhileShown();
+        Host.SendApplicationPause(false);
+        Host.SendApplicationFocus(true);
+    }
 }

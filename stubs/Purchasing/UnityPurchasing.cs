@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing; billing not available here): a store that initialises with plain prices and answers every purchase as unpaid; only a test can make a purchase paid.
+// Stand-in for Unity IAP (UnityEngine.Purchasing; billing not available here): a store that initialises with plain prices and answers every purchase as unpaid (its payment dialog sends the app to the background meanwhile); only a test can make a purchase paid.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -155,8 +155,11 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product pProduct)
         {
-            Console.WriteLine("Store: " + pProduct.definition.id + " for " + pProduct.metadata.localizedPriceString + " - payment declined");
-            NextFrame.Run(() => listener.OnPurchaseFailed(pProduct, PurchaseFailureReason.PaymentDeclined));
+            NextFrame.Run(() =>
+            {
+                NextFrame.InBackground(() => Console.WriteLine("Store: " + pProduct.definition.id + " for " + pProduct.metadata.localizedPriceString + " - payment declined"));
+                listener.OnPurchaseFailed(pProduct, PurchaseFailureReason.PaymentDeclined);
+            });
         }
 
         internal PurchaseProcessingResult Pay(string pProductId)

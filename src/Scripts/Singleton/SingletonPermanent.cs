@@ -1,29 +1,15 @@
 using UnityEngine;
 
-public class SingletonPermanent<T> : MonoBehaviour where T : MonoBehaviour
+public class SingletonPermanent<T> : Singleton<T> where T : MonoBehaviour
 {
-    public static T instance;
-
-    public static T Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<T>();
-            }
-            return instance;
-        }
-    }
-
-    public virtual void Awake()
+    public override void Awake()
     {
         if (instance != null && instance != this)
         {
             Destroy(gameObject);
             return;
         }
-        instance = this as T;
+        base.Awake();
         DontDestroyOnLoad(gameObject);
     }
 }

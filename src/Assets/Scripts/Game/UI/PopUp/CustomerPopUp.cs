@@ -45,9 +45,9 @@ public class CustomerPopUp : Singleton<CustomerPopUp>
 			UpdatePopUp();
 
 			// Update Customer Selection
-			Singleton<FloorManager>.Instance.UpdateCustomerPool();
 			if (!ToolCollection.ContainsKeyValue(Singleton<FloorManager>.Instance.productsUnlocked, pCustomer, -1))
 				ToolCollection.Add(Singleton<FloorManager>.Instance.productsUnlocked, pCustomer, -1);
+			Singleton<FloorManager>.Instance.UpdateCustomerPool();
 		}
 	}
 
