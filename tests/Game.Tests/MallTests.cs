@@ -8,17 +8,6 @@ using Xunit;
 
 public class MallTests
 {
-    // a later start on a save of mall 1 with one floor and that much cash, the tutorial done
-    static void StartWithCash(string pMoney)
-    {
-        Host.Reset();
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.SetString("TutorialFinished", "true");
-        PlayerPrefs.SetString("Mall", "{\"allFloors\":[{\"floorNumber\":0,\"productID\":0,\"segmentID\":0,\"cashierLevel\":1,\"stockLevel\":1,\"productLevel\":0}],"
-            + "\"productsUnlocked\":[{\"key\":0,\"value\":-1},{\"key\":0,\"value\":0}],\"customersUnlocked\":[],\"currentMoney\":\"" + pMoney + "\",\"elevatorLevel\":1}");
-        Play.Start(false);
-    }
-
     static void BuyFloors(int pCount)
     {
         for (int i = 0; i < pCount; i++)
@@ -77,7 +66,7 @@ public class MallTests
     [Fact]
     public void MallTwoUnlocksAtFloorSixAndEachMallKeepsItsOwnSave()
     {
-        StartWithCash("1e12");
+        Play.StartSaved("1e12");
         Play.Do("call GuiManager.MallSelectPopUp");
         Assert.Equal("shown", Play.Show("PopUpMallSelection.miniPopUps[1].lockedContainer"));
         Assert.Contains("FLOOR 6", Play.Show("PopUpMallSelection.miniPopUps[1].lockedText"));
@@ -105,7 +94,7 @@ public class MallTests
     [Fact]
     public void TheTopFloorRaisesThePrestigeAndAResetMakesFloorsDearer()
     {
-        StartWithCash("1e30");
+        Play.StartSaved("1e30");
         Assert.Equal("\"40\"", Play.Show("GuiManager.newFloorCost"));
         BuyFloors(19);
         Assert.Equal("\"20/20\"", Play.Show("FloorManager.totalFloorText"));
@@ -128,7 +117,7 @@ public class MallTests
     [Fact]
     public void NotificationsQueueAndCloseAfterThreeSeconds()
     {
-        StartWithCash("0");
+        Play.StartSaved("0");
         Play.Do("call NotificationManager.MakeNotification NewMall");
         Play.Do("call NotificationManager.MakeNotification TopFloor");
         Assert.Equal("shown", Play.Show("NotificationManager.allNotifications[1]"));
@@ -146,7 +135,7 @@ public class MallTests
     [Fact]
     public void RateOpensTheStoreAndTheBackKeyLeadsToQuit()
     {
-        StartWithCash("0");
+        Play.StartSaved("0");
         Assert.Contains("OpenURL: market://details?id=", Printed("call GuiManager.RatePopUp", "call GuiManager.RateButton"));
         Assert.Equal("hidden", Play.Show("GuiManager.ratePopUp"));
         Play.Do("key Escape");
@@ -159,7 +148,7 @@ public class MallTests
     [Fact]
     public void PauseSavesAndResumeShowsTheIdlePopUpWhenDue()
     {
-        StartWithCash("100");
+        Play.StartSaved("100");
         BuyFloors(1);
         Play.Do("pause");
         Assert.Equal(2, JsonUtility.FromJson<SaveGameManager.Mall>(PlayerPrefs.GetString("Mall")).allFloors.Count);
@@ -177,7 +166,7 @@ public class MallTests
     [Fact]
     public void DraggingStaysBetweenTheGroundAndTheTopFloor()
     {
-        StartWithCash("1e30");
+        Play.StartSaved("1e30");
         Assert.Equal("(0.0, 50.0, -10.0)", Play.Show("Camera.transform.position"));
         Play.Do("drag -500");
         Host.Run(1);
@@ -194,7 +183,7 @@ public class MallTests
     [Fact]
     public void SpeedButtonsLengthenTheStepAndSalesComeFaster()
     {
-        StartWithCash("0");
+        Play.StartSaved("0");
         Host.Run(60);
         double _slow = double.Parse(Play.Show("GuiManager.currentCash").Trim('"'));
         Play.Do("call GuiManager.SetSpeed10");

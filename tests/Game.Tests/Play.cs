@@ -31,6 +31,24 @@ static class Play
         return Program.Execute(pLine);
     }
 
+    // a later start on a save of mall 1 after the tutorial, with that cash and mega coins and the floors Floor() gives (one plain floor if none)
+    public static void StartSaved(string pMoney, int pMegaCash = 0, params string[] pFloors)
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetString("TutorialFinished", "true");
+        PlayerPrefs.SetString("GeneralSettings", "{\"megaCash\":" + pMegaCash + ",\"prestige\":[0,0,0]}");
+        PlayerPrefs.SetString("Mall", "{\"allFloors\":[" + string.Join(",", pFloors.Length > 0 ? pFloors : new[] { Floor(0) }) + "],"
+            + "\"productsUnlocked\":[{\"key\":0,\"value\":-1},{\"key\":0,\"value\":0}],\"customersUnlocked\":[],\"currentMoney\":\"" + pMoney + "\",\"elevatorLevel\":1}");
+        Start(false);
+    }
+
+    public static string Floor(int pNumber, int pCashierLevel = 1, int pStockLevel = 1, int pProductLevel = 0)
+    {
+        return "{\"floorNumber\":" + pNumber + ",\"productID\":" + pNumber % 4 + ",\"segmentID\":" + pNumber / 4 + ",\"cashierLevel\":" + pCashierLevel
+            + ",\"stockLevel\":" + pStockLevel + ",\"productLevel\":" + pProductLevel + "}";
+    }
+
     // the first start's tutorial, tapped through as the player does: open the mall, three taps on each tutorial button
     public static void FinishTutorial()
     {

@@ -3,28 +3,10 @@ using Xunit;
 
 public class UpgradeTests
 {
-    // a later start on a save of mall 1 after the tutorial, with that cash and mega coins; pFloors as Floor() gives them
-    static void StartSaved(string pMoney, int pMegaCash, params string[] pFloors)
-    {
-        Host.Reset();
-        PlayerPrefs.DeleteAll();
-        PlayerPrefs.SetString("TutorialFinished", "true");
-        PlayerPrefs.SetString("GeneralSettings", "{\"megaCash\":" + pMegaCash + ",\"prestige\":[0,0,0]}");
-        PlayerPrefs.SetString("Mall", "{\"allFloors\":[" + string.Join(",", pFloors) + "],\"productsUnlocked\":[{\"key\":0,\"value\":-1},{\"key\":0,\"value\":0}],"
-            + "\"customersUnlocked\":[],\"currentMoney\":\"" + pMoney + "\",\"elevatorLevel\":1}");
-        Play.Start(false);
-    }
-
-    static string Floor(int pNumber, int pCashierLevel = 1, int pStockLevel = 1, int pProductLevel = 0)
-    {
-        return "{\"floorNumber\":" + pNumber + ",\"productID\":" + pNumber % 4 + ",\"segmentID\":" + pNumber / 4 + ",\"cashierLevel\":" + pCashierLevel
-            + ",\"stockLevel\":" + pStockLevel + ",\"productLevel\":" + pProductLevel + "}";
-    }
-
     [Fact]
     public void NewFloorForCashCostsTheShownPriceAndNothingWhenShort()
     {
-        StartSaved("100", 0, Floor(0));
+        Play.StartSaved("100");
         Assert.Equal("\"40\"", Play.Show("GuiManager.newFloorCost"));
         Play.Do("click GuiManager.newFloorButton");
         Assert.Equal("\"2/20\"", Play.Show("FloorManager.totalFloorText"));
@@ -38,7 +20,7 @@ public class UpgradeTests
     [Fact]
     public void NewFloorForMegaCoinsSpendsThemAndOpensTheShopWhenShort()
     {
-        StartSaved("0", 12, Floor(0));
+        Play.StartSaved("0", 12);
         Assert.Equal("\"5\"", Play.Show("GuiManager.newFloorCostMegaCoins"));
         Play.Do("call GuiManager.BuyFloorCoins");
         Assert.Equal("\"2/20\"", Play.Show("FloorManager.totalFloorText"));
@@ -54,7 +36,7 @@ public class UpgradeTests
     [Fact]
     public void FloorFiveOpensTheNextSegmentWithItsProductAndCustomers()
     {
-        StartSaved("3000", 0, Floor(0), Floor(1), Floor(2), Floor(3));
+        Play.StartSaved("3000", 0, Play.Floor(0), Play.Floor(1), Play.Floor(2), Play.Floor(3));
         Assert.Equal("2 items", Play.Show("FloorManager.customerPool"));
         Play.Do("call GuiManager.BuyFloor");
         Assert.Equal("\"5/20\"", Play.Show("FloorManager.totalFloorText"));
@@ -89,7 +71,7 @@ public class UpgradeTests
     [Fact]
     public void CashierSpeedsUpByOneFiveAndAsManyAsTheCashBuys()
     {
-        StartSaved("100", 0, Floor(0));
+        Play.StartSaved("100");
         Play.Do("click FloorManager.allFloors[0].cashierSign");
         Assert.Equal("\"FLOOR 1\"", Play.Show("PopUpCashier.floorText"));
         Assert.Equal("\"6  SPEED UP\"", Play.Show("PopUpCashier.buttonActiveText"));
@@ -111,7 +93,7 @@ public class UpgradeTests
     [Fact]
     public void CashierAtItsFastestShowsMaxAndNoButton()
     {
-        StartSaved("1e9", 0, Floor(0, 115));
+        Play.StartSaved("1e9", 0, Play.Floor(0, 115));
         Play.Do("click FloorManager.allFloors[0].cashierSign");
         Assert.Equal("\"LEVEL MAX\"", Play.Show("PopUpCashier.levelText"));
         Assert.Equal("\"MAX\"", Play.Show("PopUpCashier.levelUpAddText"));
@@ -122,7 +104,7 @@ public class UpgradeTests
     [Fact]
     public void ShelfGetsMoreSpaceForCash()
     {
-        StartSaved("100", 0, Floor(0));
+        Play.StartSaved("100");
         Play.Do("click FloorManager.allFloors[0].stockButton");
         Assert.Equal("\"5  STOCK UP\"", Play.Show("PopUpShelf.buttonActiveText"));
         Play.Do("call PopUpShelf.LevelUp");
@@ -138,7 +120,7 @@ public class UpgradeTests
     [Fact]
     public void ProductRisesForCashAndTakesMegaCoinsAtTheMegaLevel()
     {
-        StartSaved("1000", 7, Floor(0, 1, 1, 74));
+        Play.StartSaved("1000", 7, Play.Floor(0, 1, 1, 74));
         Play.Do("click FloorManager.allFloors[0].productButton");
         Assert.Equal("\"LEVEL 74 (BASIC)\"", Play.Show("PopUpProductLevel.levelText"));
         Play.Do("call PopUpProductLevel.LevelUpCash");
@@ -157,7 +139,7 @@ public class UpgradeTests
     [Fact]
     public void ElevatorGetsMoreCapacityAndSpeedForCash()
     {
-        StartSaved("100", 0, Floor(0));
+        Play.StartSaved("100");
         Play.Do("click GuiManager.elevatorButton");
         Assert.Equal("\"8  LEVEL UP\"", Play.Show("PopUpElevator.buttonActiveText"));
         Play.Do("call PopUpElevator.LevelUp");
@@ -170,7 +152,7 @@ public class UpgradeTests
     [Fact]
     public void UnlockedCustomersComeToTheMall()
     {
-        StartSaved("5000", 0, Floor(0));
+        Play.StartSaved("5000");
         Play.Do("call GuiManager.CustomerPopUp");
         Assert.Equal("\"Families\"", Play.Show("CustomerItem[1].customer"));
         Play.Do("call CustomerItem[1].BuyButton");
