@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs (engine not available here): kept in memory and persisted as a JSON
-// file (path from the PLAYERPREFS_PATH environment variable, default playerprefs.json in the current directory).
+// file (path from the PLAYERPREFS_PATH environment variable, default playerprefs.json beside the player).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,7 +107,7 @@ namespace UnityEngine
         static string FilePath()
         {
             string lPath = Environment.GetEnvironmentVariable("PLAYERPREFS_PATH");
-            return string.IsNullOrEmpty(lPath) ? "playerprefs.json" : lPath;
+            return string.IsNullOrEmpty(lPath) ? Path.Combine(AppContext.BaseDirectory, "playerprefs.json") : lPath;
         }
     }
 }
