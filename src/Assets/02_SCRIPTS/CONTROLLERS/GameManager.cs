@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 public class GameManager : SingletonPermanent<GameManager>
@@ -34,13 +33,16 @@ public class GameManager : SingletonPermanent<GameManager>
     public int GetFloorCount()
     {
         int rCount = 0;
-        string[] _keys = new string[] { "Mall", "Mall_2", "Mall_3" };
-        for (int i = 0; i < _keys.Length; i++)
+        for (int i = 1; i <= 3; i++)
         {
-            if (PlayerPrefs.HasKey(_keys[i]))
+            string _key = "Mall" + (i == 1 ? string.Empty : "_" + i);
+            if (i == currentMall && FloorManager.Instance != null)
             {
-                List<SaveGameManager.Mall.Floor> _floors = JsonUtility.FromJson<SaveGameManager.Mall>(PlayerPrefs.GetString(_keys[i])).allFloors;
-                rCount += _floors != null ? _floors.Count : 0;
+                rCount += FloorManager.Instance.allFloors.Count;
+            }
+            else if (PlayerPrefs.HasKey(_key))
+            {
+                rCount += JsonUtility.FromJson<SaveGameManager.Mall>(PlayerPrefs.GetString(_key)).allFloors.Count;
             }
         }
         return rCount;
