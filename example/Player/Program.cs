@@ -44,7 +44,10 @@ public static class Program
         try
         {
             string _answer = Run(_words);
-            Host.RunFrame();
+            if (_words[0] != "show" && _words[0] != "wait")
+            {
+                Host.RunFrame();
+            }
             return _answer;
         }
         catch (Exception _exception)
