@@ -29,12 +29,6 @@ namespace UnityEngine.Events
             mCalls = null;
         }
 
-        public void RemoveAllListeners()
-        {
-            Listeners().Clear();
-            mCalls = null;
-        }
-
         public void Invoke()
         {
             if (mCalls == null)

@@ -47,11 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            Host.StopRoutines(this, null);
-        }
-
         public void Invoke(string pMethodName, float pTime)
         {
             Invocation lInvoke = new Invocation();

@@ -64,7 +64,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Reload()
+        static void Load()
         {
             sValues = new Dictionary<string, object>();
             string lPath = FilePath();
@@ -99,7 +99,7 @@ namespace UnityEngine
         {
             if (sValues == null)
             {
-                Reload();
+                Load();
             }
             return sValues;
         }

@@ -27,11 +27,6 @@ namespace UnityEngine
             get { return ReferenceEquals(mParent, null) ? this : mParent.root; }
         }
 
-        public int childCount
-        {
-            get { return mChildren.Count; }
-        }
-
         public Vector3 position
         {
             get { return ReferenceEquals(mParent, null) ? mLocalPosition : mParent.position + Vector3.Scale(mParent.WorldScale, mLocalPosition); }
@@ -80,11 +75,6 @@ namespace UnityEngine
                 mLocalScale = ReferenceEquals(pParent, null) ? lScale : Divide(lScale, pParent.WorldScale);
             }
             Host.Refresh(mGameObject);
-        }
-
-        public Transform GetChild(int pIndex)
-        {
-            return mChildren[pIndex];
         }
 
         public void RotateAround(Vector3 pAxis, float pAngle)
