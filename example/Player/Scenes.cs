@@ -8,9 +8,9 @@ using PathologicalGames;
 
 public static class Scenes
 {
-    public const int Segments = 5;
-    public static readonly string[] segmentNames = { "Food", "Fashion", "Toys", "Tech", "Luxury" };
-    public static readonly string[] customerNames = { "Students", "Families", "Kids", "Geeks", "Stars" };
+    const int Segments = 5;
+    static readonly string[] segmentNames = { "Food", "Fashion", "Toys", "Tech", "Luxury" };
+    static readonly string[] customerNames = { "Students", "Families", "Kids", "Geeks", "Stars" };
 
     static List<GameObject> _built = new List<GameObject>();
 
