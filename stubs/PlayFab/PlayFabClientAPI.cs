@@ -1,4 +1,4 @@
-// Stand-in for the PlayFab SDK (the game's server; package not available here): login with a device id, title data from a local JSON file, recorded player events, offline mode.
+// Stand-in for the PlayFab SDK (the game's server; package not available here): login with a device id, title data from a local JSON file, recorded player events, offline for a number of calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,6 +29,8 @@ namespace PlayFab
         public static readonly List<WriteClientPlayerEventRequest> playerEvents = new List<WriteClientPlayerEventRequest>();
 
         private static readonly HashSet<string> accounts = new HashSet<string>();
+        private static string offlineSetting;
+        private static int failedCalls;
 
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest pRequest, Action<LoginResult> pResultCallback, Action<PlayFabError> pErrorCallback)
         {
@@ -63,12 +65,21 @@ namespace PlayFab
             NextFrame.Run(() => pResultCallback?.Invoke(response));
         }
 
+        // PLAYFAB_OFFLINE=N: the network is unreachable for the next N calls (counted afresh when the setting changes)
         private static bool Offline(Action<PlayFabError> pErrorCallback)
         {
-            if (Environment.GetEnvironmentVariable("PLAYFAB_OFFLINE") != "1")
+            string setting = Environment.GetEnvironmentVariable("PLAYFAB_OFFLINE");
+            if (setting != offlineSetting)
+            {
+                offlineSetting = setting;
+                failedCalls = 0;
+            }
+            int.TryParse(setting, out int calls);
+            if (failedCalls >= calls)
             {
                 return false;
             }
+            failedCalls++;
             NextFrame.Run(() => pErrorCallback?.Invoke(new PlayFabError { ErrorMessage = "Cannot connect to PlayFab: the network is unreachable" }));
             return true;
         }

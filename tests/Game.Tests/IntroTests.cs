@@ -21,7 +21,6 @@ public class IntroTests
         Environment.SetEnvironmentVariable("PLAYFAB_OFFLINE", "1");
         Host.Run(3);
         Assert.Equal("shown", Play.Show("LoginManager.unableContainer"));
-        Environment.SetEnvironmentVariable("PLAYFAB_OFFLINE", null);
         Play.Do("call LoginManager.Retry");
         Assert.Equal("hidden", Play.Show("LoginManager.unableContainer"));
         Host.Run(5);
