@@ -232,6 +232,7 @@ public static class Scenes
         _gui.newFloorButton.GetComponent<Button>().onClick.AddListener(_gui.BuyFloor);
         _gui.newFloorButtonMegaCoins.GetComponent<Button>().onClick.AddListener(_gui.BuyFloorCoins);
         _gui.prestigeButton = Button<UIElementAnchor>(Make("PrestigeButton", _parent)).gameObject;
+        _gui.prestigeButton.GetComponent<Button>().onClick.AddListener(_gui.PrestigePopUp);
         _gui.elevatorButton = Button<ButtonElevator>(Make("ElevatorButton", _parent)).gameObject;
         _gui.idleTrendUp = Add<Image>("IdleTrendUp", _parent).GetComponent<RectTransform>();
 
@@ -263,7 +264,13 @@ public static class Scenes
         _malls.miniPopUps = new MiniPopUpMallSelect[3];
         for (int i = 0; i < 3; i++)
         {
-            _malls.miniPopUps[i] = Add<MiniPopUpMallSelect>("MiniPopUp" + i, _malls.transform);
+            MiniPopUpMallSelect _mini = Add<MiniPopUpMallSelect>("MiniPopUp" + i, _malls.transform);
+            // the mall's select button sits in its unlocked panel
+            int _mall = i + 1;
+            _mini.unlockedContainer = Make("unlockedContainer", _mini.transform);
+            _mini.buttonSelect = Make("buttonSelect", _mini.unlockedContainer.transform);
+            _mini.buttonSelect.AddComponent<Button>().onClick.AddListener(() => _malls.SelectMall(_mall));
+            _malls.miniPopUps[i] = _mini;
         }
         _gui.mallSelectionPopUp = _malls.GetComponent<RectTransform>();
 

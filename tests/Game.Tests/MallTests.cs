@@ -70,6 +70,7 @@ public class MallTests
         Play.Do("call GuiManager.MallSelectPopUp");
         Assert.Equal("shown", Play.Show("PopUpMallSelection.miniPopUps[1].lockedContainer"));
         Assert.Contains("FLOOR 6", Play.Show("PopUpMallSelection.miniPopUps[1].lockedText"));
+        Assert.Equal("error: nothing to press there", Play.Do("click PopUpMallSelection.miniPopUps[1].buttonSelect"));
         Play.Do("call GuiManager.RemovePopUps");
         BuyFloors(5);
         Play.Do("call GuiManager.RemovePopUps");
@@ -78,14 +79,15 @@ public class MallTests
         Assert.Contains("6/20", Play.Show("PopUpMallSelection.miniPopUps[0].numbers"));
         string _cash = Play.Show("GuiManager.currentCash");
 
-        Play.Do("call PopUpMallSelection.SelectMall 2");
+        Assert.Equal("error: nothing to press there", Play.Do("click PopUpMallSelection.miniPopUps[0].buttonSelect"));
+        Play.Do("click PopUpMallSelection.miniPopUps[1].buttonSelect");
         Host.Run(1);
         Assert.Equal("\"Mall 2\"", Play.Show("FloorManager.mallNumber"));
         Assert.Equal("\"1/20\"", Play.Show("FloorManager.totalFloorText"));
         Assert.Contains("_2_", Play.Show("CustomerBase.name"));
 
         Play.Do("call GuiManager.MallSelectPopUp");
-        Play.Do("call PopUpMallSelection.SelectMall 1");
+        Play.Do("click PopUpMallSelection.miniPopUps[0].buttonSelect");
         Host.Run(1);
         Assert.Equal("\"6/20\"", Play.Show("FloorManager.totalFloorText"));
         Assert.Equal(_cash, Play.Show("GuiManager.currentCash"));
@@ -104,7 +106,8 @@ public class MallTests
         Assert.Equal("hidden", Play.Show("GuiManager.newFloorButton"));
         Assert.Equal("shown", Play.Show("NotificationManager.allNotifications[2]"));
 
-        Play.Do("call GuiManager.PrestigePopUp");
+        Play.Do("click GuiManager.prestigeButton");
+        Assert.Equal("shown", Play.Show("GuiManager.prestigePopUp"));
         Play.Do("call PopUpPrestige.PrestigeReset");
         Host.Run(1);
         Assert.Equal("\"1/20\"", Play.Show("FloorManager.totalFloorText"));
