@@ -23,6 +23,11 @@ public class MallStartTests
         Assert.Equal(_cash, Play.Show("GuiManager.currentCash"));
         Assert.Equal("hidden", Play.Show("TutorialManager.tutorialPanel"));
         Assert.Equal("hidden", Play.Show("FloorManager.openMallButton"));
+
+        // a floor keeps the product its save names
+        PlayerPrefs.SetString("Mall", PlayerPrefs.GetString("Mall").Replace("\"productID\":1", "\"productID\":3"));
+        Play.Start(false);
+        Assert.Equal("3", Play.Show("FloorManager.allFloors[1].productID"));
     }
 
     [Fact]

@@ -72,6 +72,7 @@ public class UpgradeTests
     public void CashierSpeedsUpByOneFiveAndAsManyAsTheCashBuys()
     {
         Play.StartSaved("100");
+        Host.Run(4.5f);
         Play.Do("click FloorManager.allFloors[0].cashierSign");
         Assert.Equal("\"FLOOR 1\"", Play.Show("PopUpCashier.floorText"));
         Assert.Equal("\"6  SPEED UP\"", Play.Show("PopUpCashier.buttonActiveText"));
@@ -79,6 +80,9 @@ public class UpgradeTests
         Assert.Equal("\"LEVEL 2\"", Play.Show("PopUpCashier.levelText"));
         Assert.Equal("\"94\"", Play.Show("GuiManager.currentCash"));
         Assert.Equal("297", Play.Show("FloorManager.allFloors[0].cashierDuration"));
+        // the sale under way keeps the share it has done: about half of the faster time is left
+        Host.Run(0.05f);
+        Assert.StartsWith("\"01:", Play.Show("FloorManager.allFloors[0].cashierSign.timeNumber"));
         Play.Do("call MultiLevelContainer.ButtonClickLevel5");
         Play.Do("call PopUpCashier.LevelUp");
         Assert.Equal("\"LEVEL 7\"", Play.Show("PopUpCashier.levelText"));

@@ -169,8 +169,11 @@ public class AdsManager : SingletonPermanent<AdsManager>
         if (rewardBasedVideo.IsLoaded())
         {
             rewardBasedVideo.Show();
+            isShowingAds = true;
         }
-
-        isShowingAds = true;
+        else if (_callBackError != null)
+        {
+            _callBackError();
+        }
     }
 }

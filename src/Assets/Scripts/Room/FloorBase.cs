@@ -146,7 +146,7 @@ public class FloorBase : MonoBehaviour
 			segmentID = pSegmentID;
 		}
 
-		productNumber = Singleton<FloorManager>.Instance.allFloors.Count - 1;
+		productNumber = ToolCollection.GetProductIDbyIndex (segmentID, productID) - 1;
 		segmentID = ToolCollection.GetProductSegmentByID (productNumber + 1);
 		productID = ToolCollection.GetProductIndexByID (segmentID, productNumber + 1);
 		gameObject.name = "Floor_" + floorNumber;
@@ -199,6 +199,7 @@ public class FloorBase : MonoBehaviour
 			int _tempSL =  Singleton<FloorManager>.Instance.allFloors [floorNumber+1].stockLevel;
 			int _tempQ =  Singleton<FloorManager>.Instance.allFloors [floorNumber+1].productQuantity;
 			int _tempCT =  Singleton<FloorManager>.Instance.allFloors [floorNumber+1].cashierType;
+			int _tempMU =  Singleton<FloorManager>.Instance.allFloors [floorNumber+1].megaUpgrade;
 
 			int _thisPID = ToolCollection.GetProductIDbyIndex (segmentID, productID);
 			int _thisPL = productLevel;
@@ -206,6 +207,7 @@ public class FloorBase : MonoBehaviour
 			int _thisSL = stockLevel;
 			int _thisQ = productQuantity;
 			int _thisCT = cashierType;
+			int _thisMU = megaUpgrade;
 
 			// WRITE: THIS FLOORS -> TOP FLOOR
 
@@ -219,6 +221,8 @@ public class FloorBase : MonoBehaviour
 			Singleton<FloorManager> .Instance.allFloors [floorNumber+1].productQuantity = _thisQ;
 			cashierType = _tempCT;
 			Singleton<FloorManager> .Instance.allFloors [floorNumber+1].cashierType = _thisCT;
+			megaUpgrade = _tempMU;
+			Singleton<FloorManager> .Instance.allFloors [floorNumber+1].megaUpgrade = _thisMU;
 
 			ChangeProduct(_tempPID);
 			Singleton<FloorManager> .Instance.allFloors [floorNumber+1].ChangeProduct(_thisPID);
@@ -435,9 +439,12 @@ public class FloorBase : MonoBehaviour
 
             productLevel++;
             productLevel = Mathf.Min(productLevel, Singleton<FloorManager>.Instance.maxProductLevels);
+            megaUpgrade = Mathf.Max(0, Mathf.FloorToInt((float)(productLevel-1)/(float)Singleton<ValueLibrary>.Instance.mallLibrary.productLevelStetchFactor));
             CalculateCashierLevel();
             CalculateShelfLevel();
             CalculateProductLevel();
+            productButton.SetProductPicture (segmentID, productID, megaUpgrade);
+            UpdateShelfProductSprites ();
             Singleton<GuiManager>.Instance.UpdateCash();
             Singleton<FloorManager>.Instance.UpdateMegaCoins ();
             Singleton<FloorManager>.Instance.CalculateIdleMoney ();
@@ -609,12 +616,13 @@ public class FloorBase : MonoBehaviour
         {
             pCustomer.SetProgressBar(Singleton<FloorManager> .Instance.angryCustomerTime);
             pCustomer.SetMood(CUSTOMERMOOD.ANGRY);
-            customerAngryStepper = new Stepper(Singleton<FloorManager> .Instance.angryCustomerTime, false, delegate {
+            Stepper _customerAngryStepper = null;
+            _customerAngryStepper = new Stepper(Singleton<FloorManager> .Instance.angryCustomerTime, false, delegate {
                 pCustomer.DescentCustomer((floorNumber + 2) * Singleton<FloorManager> .Instance.customerAscentDuration, Singleton<FloorManager> .Instance.GetDescentPath(queuePositions[Singleton<FloorManager> .Instance.maxCustomersInLine].position, this), 0);
             }, delegate {
                 if (customersInQueue.Count < Singleton<FloorManager> .Instance.maxCustomersInLine)
                 {
-                    customerAngryStepper.CancelStepper();
+                    _customerAngryStepper.CancelStepper();
                     pCustomer.SetMood(CUSTOMERMOOD.HAPPY);
                     pCustomer.CancelProgressBar();
 					customersInQueue.Add (pCustomer);

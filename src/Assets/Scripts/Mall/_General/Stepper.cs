@@ -32,8 +32,9 @@ public class Stepper
 
     public void UpdateSteps(int pSteps)
     {
+        float _percent = GetPercentComplete(LeanTweenType.linear);
         _stepGoal = Mathf.RoundToInt(pSteps * factor);
-        _stepCount = Mathf.RoundToInt(GetPercentComplete(LeanTweenType.linear) * pSteps);
+        _stepCount = Mathf.RoundToInt(_percent * _stepGoal);
     }
 
     public virtual void MakeStep()
