@@ -665,8 +665,8 @@ public class FloorManager : Singleton<FloorManager> {
             Singleton<FloorManager>.Instance.signSpinner.gameObject.SetActive(true);
             Singleton<GuiManager>.Instance.spinnerContainer.gameObject.SetActive(true);
             Singleton<GuiManager>.Instance.spinnerTime.gameObject.SetActive(true);
-            TimeSpan timeString = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.signSpinnerLeft);
-            string str = string.Format("{0:D2}:{1:D2}", timeString.Minutes, timeString.Seconds);
+            TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.signSpinnerLeft);
+            string str = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
             Singleton<GuiManager>.Instance.spinnerTime.text = str;
             if (Singleton<SaveGameManager>.Instance.minutesSinceSignSpinner > Singleton<ValueLibrary>.Instance.mallLibrary.signSpinnerDuration)
             {
@@ -687,8 +687,8 @@ public class FloorManager : Singleton<FloorManager> {
             Singleton<GuiManager>.Instance.fastForeWard.gameObject.SetActive(true);
             Singleton<GuiManager>.Instance.timeWarpFactorText.text = "x" + Singleton<SaveGameManager>.Instance.boosterTime.factor;
             Singleton<GuiManager>.Instance.ffOutline.gameObject.SetActive(false);
-            TimeSpan timeString = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.timeWarpLeft);
-            string str = string.Format("{0:D2}:{1:D2}", timeString.Minutes, timeString.Seconds);
+            TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.timeWarpLeft);
+            string str = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
             Singleton<GuiManager>.Instance.timeWarpLeftText.text = str;
 
             if (Singleton<SaveGameManager>.Instance.minutesSinceTimeWarp > Singleton<SaveGameManager>.Instance.boosterTime.duration)
@@ -718,9 +718,9 @@ public class FloorManager : Singleton<FloorManager> {
         Singleton<GuiManager>.Instance.shopFlare.SetActive(false);
         Singleton<GuiManager>.Instance.shopWaitTimeContainer.SetActive(true);
         Singleton<SaveGameManager>.Instance.CalculateMegaCoinTimeFree();
-        TimeSpan timeString = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.megaCoinsLeftFree);
+        TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.megaCoinsLeftFree);
 
-        Singleton<GuiManager>.Instance.shopWaitTime.text = ToolCollection.ToReadableString(timeString, false);
+        Singleton<GuiManager>.Instance.shopWaitTime.text = ToolCollection.ToReadableString(timeLeft, false);
         if (Singleton<SaveGameManager>.Instance.megaCoinsLeftFree <= 0)
         {
             PlayerPrefs.DeleteKey("megaCoinsTimeFree");
@@ -733,9 +733,9 @@ public class FloorManager : Singleton<FloorManager> {
         Singleton<GuiManager>.Instance.shopFlare.SetActive(false);
         Singleton<GuiManager>.Instance.shopWaitTimeContainer.SetActive(true);
         Singleton<SaveGameManager>.Instance.CalculateMegaCoinTime();
-        TimeSpan timeString = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.megaCoinsLeft);
+        TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.megaCoinsLeft);
 
-        Singleton<GuiManager>.Instance.shopWaitTime.text = ToolCollection.ToReadableString(timeString);
+        Singleton<GuiManager>.Instance.shopWaitTime.text = ToolCollection.ToReadableString(timeLeft);
 
         if (Singleton<SaveGameManager>.Instance.megaCoinsLeft <= 0)
         {
@@ -1230,12 +1230,12 @@ public class FloorManager : Singleton<FloorManager> {
         }
     }
 
-    public PolyLine GetDescentPath(Vector3 pStartTransform, FloorBase pFloor)
+    public PolyLine GetDescentPath(Vector3 pStartPosition, FloorBase pFloor)
     {
         PolyLine newPath = new PolyLine();
         List<Vector3> tempList = new List<Vector3>();
         int tempIndex = this.allFloors.IndexOf(pFloor);
-        tempList.Add(pStartTransform);
+        tempList.Add(pStartPosition);
 
         for (int i = tempIndex; i >= 0; i--)
         {

@@ -373,14 +373,14 @@ public class FloorBase : MonoBehaviour
     }
 
     void CreateButtons(){
-		Transform _buttonShelf = Instantiate (Singleton<FloorManager> .Instance.cashSign, Singleton<GuiManager>.Instance.buttonContainer);
-        cashierSign = _buttonShelf.gameObject.GetComponent<SignCashier>();
+		Transform _buttonCashier = Instantiate (Singleton<FloorManager> .Instance.cashSign, Singleton<GuiManager>.Instance.buttonContainer);
+        cashierSign = _buttonCashier.gameObject.GetComponent<SignCashier>();
 		cashierSign.InitButton (delegate {
 			if(SingletonPermanent<GameManager>.Instance.currentMall > 1 || (Singleton<FloorManager>.Instance.hasCashier && Singleton<FloorManager>.Instance.hasElevatorMan && Singleton<FloorManager>.Instance.allFloors.Count >= 1 && Singleton<FloorManager>.Instance.tutorialCounter >= 3) ){
 				Singleton<GuiManager>.Instance.CashierPopUp(this, UpgradeCashierButton);
 			}
 		}, this);
-		UIElementAnchor _cashierAnchor = _buttonShelf.gameObject.GetComponent<UIElementAnchor>();
+		UIElementAnchor _cashierAnchor = _buttonCashier.gameObject.GetComponent<UIElementAnchor>();
 		_cashierAnchor.GameAnchorObject = chashierSignAnchor.gameObject;
 
 		Transform _buttonStock = Instantiate (Singleton<FloorManager> .Instance.shelfButton, Singleton<GuiManager>.Instance.buttonContainer);

@@ -111,7 +111,7 @@ public class SaveGameManager : Singleton<SaveGameManager>
 
         float ascCycleDuration = (length * Singleton<FloorManager>.Instance.elevatorAscentDuration + length * Singleton<FloorManager>.Instance.elevatorDescentDuration) / 100f;
         float newCustomerDuration = Singleton<FloorManager>.Instance.newCustomerInterval / 100f;
-        int currentPrestigeLevel = Singleton<SaveGameManager>.Instance.mall.elevatorLevel;
+        int elevatorCapacityLeft = Singleton<SaveGameManager>.Instance.mall.elevatorLevel;
 
         for (int i = 0; i < Singleton<SaveGameManager>.Instance.mall.allFloors.Count; i++)
         {
@@ -134,13 +134,13 @@ public class SaveGameManager : Singleton<SaveGameManager>
 
             float maxPeopleNoFill = ascCycleDuration / newCustomerDuration;
 
-            float minSizeStockCustomer = Mathf.Min(stockLevel, intervalsForFullCycle, maxPeopleNoFill, currentPrestigeLevel);
+            float minSizeStockCustomer = Mathf.Min(stockLevel, intervalsForFullCycle, maxPeopleNoFill, elevatorCapacityLeft);
             if (minSizeStockCustomer < 0)
             {
                 minSizeStockCustomer = 0;
             }
 
-            currentPrestigeLevel -= Mathf.FloorToInt(minSizeStockCustomer);
+            elevatorCapacityLeft -= Mathf.FloorToInt(minSizeStockCustomer);
 
 
             float angryCustomerTimeSaved = 1.5f;
@@ -182,7 +182,7 @@ public class SaveGameManager : Singleton<SaveGameManager>
 
             FakeFloor fakeFloor = new FakeFloor();
             fakeFloor.minSizeStockCustomer = minSizeStockCustomer;
-            if (currentPrestigeLevel <= 0)
+            if (elevatorCapacityLeft <= 0)
             {
                 fakeFloor.stockFill = 0;
             }
@@ -501,12 +501,12 @@ public class SaveGameManager : Singleton<SaveGameManager>
             lastTimeXXX = DateTime.FromBinary(temp);
 
             long temp2 = Convert.ToInt64(boosterTime.timestamp);
-            DateTime tx3 = DateTime.FromBinary(temp2);
+            DateTime boosterEnd = DateTime.FromBinary(temp2);
             double simulatedMinutes = Singleton<ValueLibrary>.Instance.mallLibrary.timeWarpDuration;
 
 
-            tx3 = tx3.AddMinutes(simulatedMinutes);
-            System.TimeSpan difference = tx3.Subtract(lastTimeXXX);
+            boosterEnd = boosterEnd.AddMinutes(simulatedMinutes);
+            System.TimeSpan difference = boosterEnd.Subtract(lastTimeXXX);
             System.TimeSpan realDifference = now.Subtract(lastTimeXXX);
             idleBonusMinutes = Math.Min(difference.TotalMinutes, realDifference.TotalMinutes);
 

@@ -81,12 +81,12 @@ public class PopUpShelf : Singleton<PopUpShelf>, IMultiLevel
 		shelfSpaceText.text = "STOCK SIZE " + _floor.stockLevel;
 		if (multiLevelContainer.currentLevel == 2)
 		{
-			int a = 0;
+			int levelCount = 0;
 			price = ValueLibrary.Instance.GetStockLevelCostMax(_floor.stockLevel - 1,
 				_floor.productNumber,
-				ref a);
+				ref levelCount);
 			
-			multiAdd = a;
+			multiAdd = levelCount;
 		}
 		else
 		{

@@ -82,9 +82,9 @@ public class PopUpCashier : Singleton<PopUpCashier>, IMultiLevel
 
 		if (multiLevelContainer.currentLevel == 2)
 		{
-			int m = 0;
-			price = Singleton<ValueLibrary>.Instance.GetCashierLevelCostMax(_floor.cashierLevel, _floor.productNumber, ref m);
-			multiAdd = m;
+			int levelCount = 0;
+			price = Singleton<ValueLibrary>.Instance.GetCashierLevelCostMax(_floor.cashierLevel, _floor.productNumber, ref levelCount);
+			multiAdd = levelCount;
 		} else
 			price = Singleton<ValueLibrary>.Instance.GetCashierLevelCostMulti(_floor.cashierLevel, _floor.productNumber, Mathf.Max(multiAdd, 1));
 

@@ -86,10 +86,10 @@ public class PopUpElevator : Singleton<PopUpElevator>, IMultiLevel
       }
       
       int ascent = Singleton<ValueLibrary>.Instance.GetElevatorAscentDuration(levelUp);
-      int desAdd = Singleton<FloorManager>.Instance.elevatorAscentDuration - ascent;
+      int ascentReduction = Singleton<FloorManager>.Instance.elevatorAscentDuration - ascent;
     
       int descent = Singleton<ValueLibrary>.Instance.GetElevatorDescentDuration(levelUp);
-      int desAach = Singleton<FloorManager>.Instance.elevatorDescentDuration - descent;
+      int descentReduction = Singleton<FloorManager>.Instance.elevatorDescentDuration - descent;
 
       if (Singleton<FloorManager>.Instance.elevatorLevel > 350)
       {
@@ -97,7 +97,7 @@ public class PopUpElevator : Singleton<PopUpElevator>, IMultiLevel
       }
       else
       {
-        levelUpTimeAdd.text = "-"+(desAdd+desAach)+"ms";
+        levelUpTimeAdd.text = "-"+(ascentReduction+descentReduction)+"ms";
       }
       levelUpAddText.text = "+1";
     }
