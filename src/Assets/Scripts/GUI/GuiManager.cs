@@ -89,7 +89,7 @@ public class GuiManager : Singleton<GuiManager>, IBeginDragHandler, IEndDragHand
 
 	public void SetNewFloorMegaCoins (bool pActive) {
 		megaCoinsDisplay.SetActive(pActive);
-		if (FloorManager.Instance.allFloors.Count < 20) {
+		if (FloorManager.Instance.allFloors.Count < FloorManager.Instance.maxFloors) {
 			newFloorButtonMegaCoins.SetActive(pActive);
 		}
 	}

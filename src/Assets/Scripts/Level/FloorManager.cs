@@ -63,7 +63,7 @@ public class FloorManager : Singleton<FloorManager> {
 
     public int stepLength = 1;
     public int maxFloors = 20;
-    public float floorHeight = (float)33.0;
+    public float floorHeight = 33f;
     public Material escalatorMaterial, escalatorMaterialBack;
     public Material comboArrowMaterial;
 
@@ -86,7 +86,7 @@ public class FloorManager : Singleton<FloorManager> {
     public int elevatorDescentDuration = 1;
     public bool elevatorCapacityAlert = false;
     public int elevatorAlertFloor;
-    public float elevatorYOffset = (float)6.1;
+    public float elevatorYOffset = 6.1f;
     public int floorCount = 1;
 
     //Product & Cashier
@@ -121,7 +121,7 @@ public class FloorManager : Singleton<FloorManager> {
     public int customerMax = 4;
     public string customerSegment = "A";
 
-    public float spinnerMultiplicator = (float)1.0;
+    public float spinnerMultiplicator = 1f;
     private Stepper escalatorStepper, arrowStepper;
     public List<SaveGameManager.Mall.PseudoDictionaryEntry> productsUnlocked;      //(category, product)
     public List<int> customersUnlocked;
@@ -226,7 +226,7 @@ public class FloorManager : Singleton<FloorManager> {
 
             if (Singleton<SaveGameManager>.Instance.minutesSinceSignSpinner < Singleton<ValueLibrary>.Instance.mallLibrary.signSpinnerDuration)
             {
-                this.spinnerMultiplicator = (float)1.25;
+                this.spinnerMultiplicator = 1.25f;
             }
             else
             {
@@ -235,12 +235,12 @@ public class FloorManager : Singleton<FloorManager> {
         }
         else
         {
-            this.spinnerMultiplicator = (float)1.0;
+            this.spinnerMultiplicator = 1f;
         }
     }
     private void CancelSpinner()
     {
-        this.spinnerMultiplicator = (float)1.0;
+        this.spinnerMultiplicator = 1f;
         PlayerPrefs.DeleteKey("signSpinner" + SingletonPermanent<GameManager>.Instance.GetMallString());
     }
 
@@ -578,7 +578,7 @@ public class FloorManager : Singleton<FloorManager> {
                 {
                     int descentWindow = (i + 2) * Singleton<FloorManager>.Instance.customerAscentDuration;
                     int descentInterval = Mathf.RoundToInt(Singleton<SaveGameManager>.Instance.allFakeFloors[i].timeSinceRestock / (Singleton<SaveGameManager>.Instance.allFakeFloors[i].angrycustomers + 1));
-                    int descentCount = Mathf.RoundToInt((int)(descentWindow / descentInterval));
+                    int descentCount = Mathf.RoundToInt(descentWindow / descentInterval);
                     for (int j = 0; j < descentCount; j++)
                     {
                         this.allFloors[i].AddDescendingCustomerProduct((j + 1) * descentInterval);
@@ -666,8 +666,7 @@ public class FloorManager : Singleton<FloorManager> {
             Singleton<GuiManager>.Instance.spinnerContainer.gameObject.SetActive(true);
             Singleton<GuiManager>.Instance.spinnerTime.gameObject.SetActive(true);
             TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.signSpinnerLeft);
-            string str = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
-            Singleton<GuiManager>.Instance.spinnerTime.text = str;
+            Singleton<GuiManager>.Instance.spinnerTime.text = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
             if (Singleton<SaveGameManager>.Instance.minutesSinceSignSpinner > Singleton<ValueLibrary>.Instance.mallLibrary.signSpinnerDuration)
             {
                 CancelSpinner();
@@ -688,8 +687,7 @@ public class FloorManager : Singleton<FloorManager> {
             Singleton<GuiManager>.Instance.timeWarpFactorText.text = "x" + Singleton<SaveGameManager>.Instance.boosterTime.factor;
             Singleton<GuiManager>.Instance.ffOutline.gameObject.SetActive(false);
             TimeSpan timeLeft = TimeSpan.FromMinutes(Singleton<SaveGameManager>.Instance.timeWarpLeft);
-            string str = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
-            Singleton<GuiManager>.Instance.timeWarpLeftText.text = str;
+            Singleton<GuiManager>.Instance.timeWarpLeftText.text = string.Format("{0:D2}:{1:D2}", timeLeft.Minutes, timeLeft.Seconds);
 
             if (Singleton<SaveGameManager>.Instance.minutesSinceTimeWarp > Singleton<SaveGameManager>.Instance.boosterTime.duration)
             {
@@ -791,7 +789,7 @@ public class FloorManager : Singleton<FloorManager> {
             float costDuration = actualCustTime * stock;
             float sellCost = Mathf.Max(networkDuration - costDuration, 0);
             float sellCost2 = networkDuration - sellCost;
-            float percentFull = (float)sellCost2 / (float)networkDuration;
+            float percentFull = sellCost2 / networkDuration;
             float newIdle = networkDuration / newCustomerIntervalTemp;
             float newProduction = Mathf.Min(new float[4] { stock, floorCustomers, newIdle, pool });
             if (newProduction < 0)
@@ -1089,8 +1087,7 @@ public class FloorManager : Singleton<FloorManager> {
     public void StartCustomerLoop()
     {
         //spawn a new customer and move him up
-        int spawnInterval = this.newCustomerInterval;
-        Stepper pCustomerStepper = new Stepper(spawnInterval, false, this.StartCustomerLoop);
+        new Stepper(this.newCustomerInterval, false, this.StartCustomerLoop);
         this.customerNumber = UnityEngine.Random.Range(1, this.customerMax);
         Transform newObject = PoolManager.Pools["Assets"].Spawn(Singleton<FloorManager>.Instance.GetRandomCustomerName());
         CustomerBase cus = newObject.gameObject.GetComponent<CustomerBase>();
@@ -1135,7 +1132,7 @@ public class FloorManager : Singleton<FloorManager> {
             this.allFloors[0].elevatorDoors.Init(this.elevatorDoorTime, false, this.elevatorAscentDuration - this.elevatorDoorTime, delegate
             {
                 this.allFloors[0].elevatorDoors.Init(this.elevatorDoorTime);
-                Stepper randomName3 = new Stepper(0, false, delegate
+                new Stepper(0, false, delegate
                 {
                     this.allFloors[0].SetFloorTextColor(false);
                 }, null, this.elevatorDoorTime);
@@ -1166,7 +1163,7 @@ public class FloorManager : Singleton<FloorManager> {
             this.allFloors[newCurrentFloorTemp].elevatorDoors.Init(this.elevatorDoorTime, false, this.elevatorAscentDuration - this.elevatorDoorTime, delegate
             {
                 this.allFloors[newCurrentFloorTemp].elevatorDoors.Init(this.elevatorDoorTime);
-                Stepper randomName2 = new Stepper(0, false, delegate
+                new Stepper(0, false, delegate
                 {
                     this.allFloors[newCurrentFloorTemp].SetFloorTextColor(false);
                 }, null, this.elevatorDoorTime);
@@ -1200,7 +1197,7 @@ public class FloorManager : Singleton<FloorManager> {
             truck.EnterAnimation();
             groundFloor.elevatorDoors.Init(this.elevatorDoorTime, false);
 
-            Stepper randomName2 = new Stepper(0, false, delegate
+            new Stepper(0, false, delegate
             {
                 this.allFloors[0].SetFloorTextColor(false);
             }, null, this.elevatorDoorTime);
@@ -1214,11 +1211,11 @@ public class FloorManager : Singleton<FloorManager> {
         else
         {
             int thisFloor = this.currentElevatorFloor;
-            Stepper randomName = new Stepper(0, false, delegate
+            new Stepper(0, false, delegate
             {
                 this.allFloors[thisFloor].SetFloorTextColor(false);
             }, null, this.elevatorDoorTime);
-            Stepper randomName2 = new Stepper(0, false, delegate
+            new Stepper(0, false, delegate
             {
                 this.allFloors[thisFloor - 1].SetFloorTextColor(true);
             }, null, this.elevatorDoorTime);

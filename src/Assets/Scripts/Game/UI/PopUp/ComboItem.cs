@@ -36,8 +36,7 @@ public class ComboItem : MonoBehaviour
 		List<int> hasCombo = new List<int>();
 		List<int> noCombo = new List<int>();
 		// Has
-		int count = hasCombo.Count;
-		if (count > 0)
+		if (hasCombo.Count > 0)
 		{
 
 			Instantiate<Transform>(spacerComboItemPreFab, container.transform);
