@@ -96,6 +96,7 @@ public static class ToolCollection
                 if (dict[i].value == pValue)
                 {
                     dict.RemoveAt(i);
+                    i--;
                 }
             }
         }
@@ -122,7 +123,7 @@ public static class ToolCollection
             rOut += string.Format("{0:D2}:", tHours);
         }
 
-        if (tMinutes > 0)
+        if (tHours > 0 || tMinutes > 0)
         {
             rOut += string.Format("{0:D2}:", tMinutes);
         }

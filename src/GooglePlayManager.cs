@@ -54,6 +54,7 @@ public class GooglePlayManager : SingletonPermanent<GooglePlayManager>
         {
             Social.localUser.Authenticate((bool success) =>
             {
+                loggedIn = success;
                 PostScoreTotalFloors(SingletonPermanent<GameManager>.Instance.GetFloorCount(), () => {
                     Social.ShowLeaderboardUI();
                 });

@@ -78,6 +78,7 @@ public class MallTests
         Assert.Equal("shown", Play.Show("PopUpMallSelection.miniPopUps[1].unlockedContainer"));
         Assert.Contains("6/20", Play.Show("PopUpMallSelection.miniPopUps[0].numbers"));
         string _cash = Play.Show("GuiManager.currentCash");
+        int _appStarts = Analytics.events.Count(e => e.name == "main_appStart");
 
         Assert.Equal("error: nothing to press there", Play.Do("click PopUpMallSelection.miniPopUps[0].buttonSelect"));
         Play.Do("click PopUpMallSelection.miniPopUps[1].buttonSelect");
@@ -91,6 +92,8 @@ public class MallTests
         Host.Run(1);
         Assert.Equal("\"6/20\"", Play.Show("FloorManager.totalFloorText"));
         Assert.Equal(_cash, Play.Show("GuiManager.currentCash"));
+        // the app's start is told once, not on each mall's load
+        Assert.Equal(_appStarts, Analytics.events.Count(e => e.name == "main_appStart"));
     }
 
     [Fact]

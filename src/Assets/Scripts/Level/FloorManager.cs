@@ -404,7 +404,7 @@ public class FloorManager : Singleton<FloorManager> {
         if (!SingletonPermanent<GameManager>.Instance.mainAppStartFired)
         {
             Singleton<GameStateManager>.Instance.MainAppStart();
-            SingletonPermanent<GameManager>.Instance.mainAppStartFired = false;
+            SingletonPermanent<GameManager>.Instance.mainAppStartFired = true;
         }
         if (Singleton<SaveGameManager>.Instance.GetPrestige() == 0 || !SingletonPermanent<GameManager>.Instance.prestigeEnabled)
         {

@@ -157,7 +157,7 @@ public class PopUpShop : Singleton<PopUpShop>
                 }
                 yield return new WaitForSeconds(timestep);
                 timewaited += timestep;
-                if (timewaited >= maxTime)
+                if (!breakFlag && timewaited >= maxTime)
                 {
                     GuiManager.Instance.loadingContainer.SetActive(false);
                     NotificationManager.Instance.MakeNotification("NoInternet");

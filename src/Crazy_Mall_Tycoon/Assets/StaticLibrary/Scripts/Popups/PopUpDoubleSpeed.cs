@@ -168,7 +168,7 @@ public class PopUpDoubleSpeed : MonoBehaviour
         }
         yield return new WaitForSeconds(timestep);
         timewaited += timestep;
-        if (timewaited >= maxTime)
+        if (!breakFlag && timewaited >= maxTime)
         {
           Singleton<GuiManager>.Instance.loadingContainer.SetActive(false);
           Singleton<NotificationManager>.Instance.MakeNotification("NoInternet");
@@ -205,7 +205,7 @@ public class PopUpDoubleSpeed : MonoBehaviour
         }
         yield return new WaitForSeconds(timestep);
         timewaited += timestep;
-        if (timewaited >= maxTime)
+        if (!breakFlag && timewaited >= maxTime)
         {
           Singleton<GuiManager>.Instance.loadingContainer.SetActive(false);
           Singleton<NotificationManager>.Instance.MakeNotification("NoInternet");

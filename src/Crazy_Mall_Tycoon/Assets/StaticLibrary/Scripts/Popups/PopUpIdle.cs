@@ -91,7 +91,7 @@ public class PopUpIdle : MonoBehaviour
         }
         yield return new WaitForSeconds(timestep);
         timewaited += timestep;
-        if (timewaited >= maxTime)
+        if (!breakFlag && timewaited >= maxTime)
         {
           Singleton<GuiManager>.Instance.loadingContainer.SetActive(false);
           Singleton<NotificationManager>.Instance.MakeNotification("NoInternet");
